@@ -243,7 +243,7 @@ namespace DeviceApplication3
                new StringBuilder(Path.Combine(sPersonalPath.ToString(),
                "iSecretary.lnk"));
             StringBuilder sTargetPath =
-               new StringBuilder("\"" + Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\iSecretary.exe\"");
+               new StringBuilder("\"" + Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\iSecretary.exe\"");
             SHCreateShortcut(sLinkPath, sTargetPath);
         }
         /// <summary>
@@ -430,7 +430,7 @@ namespace DeviceApplication3
                 try
                 {
                     new Player();
-                    if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\backgrounds\\" + md5(PhoneName) + ".wav"))
+                    if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(PhoneName) + ".wav"))
                     {
                         // Toggle is sent only if GetSpeakerStatus still reports the speaker off
                         // after Toggle2.
@@ -443,22 +443,22 @@ namespace DeviceApplication3
                             wo = new WaveOut();
                             // With MegaBuffer the buffer argument is doubled, 4194304 instead of
                             // 2097152. spv (0 to 65535) is passed as the last argument.
-                            if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\backgrounds\\" + md5(PhoneName) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
-                            else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\backgrounds\\" + md5(PhoneName) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
+                            if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(PhoneName) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
+                            else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(PhoneName) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
                             System.Threading.Thread.Sleep((int)wo.Milliseconds());
                         }
                     }
                     else
                     {
-                        if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\backgrounds\\" + md5(telephone) + ".wav"))
+                        if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(telephone) + ".wav"))
                         {
                             Toggle2();
                             if (!SpeakerPhone.GetSpeakerStatus()) Toggle();
                             while (SystemState.PhoneCallTalking)
                             {
                                 wo = new WaveOut();
-                                if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\backgrounds\\" + md5(telephone) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
-                                else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\backgrounds\\" + md5(telephone) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
+                                if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(telephone) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
+                                else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(telephone) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
                                 System.Threading.Thread.Sleep((int)wo.Milliseconds());
                             }
                         }
@@ -473,15 +473,15 @@ namespace DeviceApplication3
                                     if (e.Text == PhoneName)
                                     {
 
-                                        if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\backgrounds\\" + md5(d.Text) + ".wav"))
+                                        if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(d.Text) + ".wav"))
                                         {
                                             Toggle2();
                                             if (!SpeakerPhone.GetSpeakerStatus()) Toggle();
                                             while (SystemState.PhoneCallTalking)
                                             {
                                                 wo = new WaveOut();
-                                                if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\backgrounds\\" + md5(d.Text) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
-                                                else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\backgrounds\\" + md5(d.Text) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
+                                                if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(d.Text) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
+                                                else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(d.Text) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
                                                 System.Threading.Thread.Sleep((int)wo.Milliseconds());
                                             }
                                         }
@@ -538,20 +538,20 @@ namespace DeviceApplication3
                     if (!SpeakerPhone.GetSpeakerStatus()) Toggle();
                 }
                 System.Threading.Thread.Sleep(100);
-                if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(PhoneName) + ".wav") || File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(telephone) + ".wav"))
+                if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(PhoneName) + ".wav") || File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(telephone) + ".wav"))
                 {
-                    if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(PhoneName) + ".wav"))
+                    if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(PhoneName) + ".wav"))
                     {
                         wo = new WaveOut();
-                        if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(PhoneName) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
-                        else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(PhoneName) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
+                        if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(PhoneName) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
+                        else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(PhoneName) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
                         System.Threading.Thread.Sleep((int)wo.Milliseconds());
                     }
                     else
                     {
                         wo = new WaveOut();
-                        if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(telephone) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
-                        else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(telephone) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
+                        if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(telephone) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
+                        else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(telephone) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
                         System.Threading.Thread.Sleep((int)wo.Milliseconds());
                     }
                 }
@@ -565,11 +565,11 @@ namespace DeviceApplication3
 
                             if (e.Text == PhoneName)
                             {
-                                if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(d.Text) + ".wav"))
+                                if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(d.Text) + ".wav"))
                                 {
                                     wo = new WaveOut();
-                                    if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(d.Text) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
-                                    else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(d.Text) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
+                                    if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(d.Text) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
+                                    else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(d.Text) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
                                     System.Threading.Thread.Sleep((int)wo.Milliseconds());
                                     found_template = true;
                                     break;
@@ -582,18 +582,18 @@ namespace DeviceApplication3
                     }
                     if (!found_template)
                     {
-                        if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(mm.Find("System")) + ".wav"))
+                        if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(mm.Find("System")) + ".wav"))
                         {
                             wo = new WaveOut();
-                            if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(mm.Find("System")) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
-                            else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(mm.Find("System")) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
+                            if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(mm.Find("System")) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
+                            else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(mm.Find("System")) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
                             System.Threading.Thread.Sleep((int)wo.Milliseconds());
                         }
                     }
                 }
                 // The beep always uses the smaller buffer, whatever MegaBuffer says.
                 wo = new WaveOut();
-                wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\beep.wav", 2097152, 65535, 65535, (uint)spv.Value);
+                wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\beep.wav", 2097152, 65535, 65535, (uint)spv.Value);
                 System.Threading.Thread.Sleep((int)wo.Milliseconds());
                 wo.Dispose();
                 wo = null;
@@ -614,7 +614,7 @@ namespace DeviceApplication3
 
                             // The recording is named from the hash of the date line of the entry
                             // just inserted at Nodes[0].
-                            ST = File.OpenWrite(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\records\\" + md5(treeView.Nodes[0].Nodes[2].Text) + ".wav");
+                            ST = File.OpenWrite(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\records\\" + md5(treeView.Nodes[0].Nodes[2].Text) + ".wav");
                             Rec = new Recorder();
                             // These indices must follow the order of comboBox1's items. An index
                             // outside 0 to 11 starts no recorder.
@@ -714,7 +714,7 @@ namespace DeviceApplication3
                     }
                     else
                     {
-                        if (Wi != null) Wi.Save(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\records\\" + md5(treeView.Nodes[0].Nodes[2].Text) + ".wav");
+                        if (Wi != null) Wi.Save(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\records\\" + md5(treeView.Nodes[0].Nodes[2].Text) + ".wav");
                         Wi = null;
                     }
                 }
@@ -1596,7 +1596,7 @@ namespace DeviceApplication3
             if (GView.SelectedNode != null)
             {
                 DialogResult result;
-                if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(GView.SelectedNode.Text) + ".wav"))
+                if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(GView.SelectedNode.Text) + ".wav"))
                 {
                     result = MessageBox.Show("Re-record. Are you sure?", "There is record!", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     if (result == DialogResult.No) return;
@@ -1612,7 +1612,7 @@ namespace DeviceApplication3
                     try
                     {
 
-                        ST = File.OpenWrite(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(GView.SelectedNode.Text) + ".wav");
+                        ST = File.OpenWrite(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(GView.SelectedNode.Text) + ".wav");
                         Rec = new Recorder();
                         if (comboBox1.SelectedIndex == 0)
                             Rec.RecordFor(ST, 60, SoundFormats.Mono16bit11kHz);
@@ -1670,7 +1670,7 @@ namespace DeviceApplication3
                 }
                 else
                 {
-                    Wi.Save(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(GView.SelectedNode.Text) + ".wav");
+                    Wi.Save(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(GView.SelectedNode.Text) + ".wav");
                     Wi.Dispose();
                     Wi = null;
                 }
@@ -1688,7 +1688,7 @@ namespace DeviceApplication3
         {
             if (GView.SelectedNode != null)
             {
-                Sound sound = new Sound(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(GView.SelectedNode.Text) + ".wav");
+                Sound sound = new Sound(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(GView.SelectedNode.Text) + ".wav");
 
                 sound.Play();
 
@@ -1700,17 +1700,17 @@ namespace DeviceApplication3
         /// </summary>
         private void MainForm_Load(object sender, EventArgs e)
         {
-            if (!Directory.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates"))
+            if (!Directory.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates"))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates");
+                Directory.CreateDirectory(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates");
             }
-            if (!Directory.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\records"))
+            if (!Directory.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\records"))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\records");
+                Directory.CreateDirectory(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\records");
             }
-            if (!Directory.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\backgrounds"))
+            if (!Directory.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds"))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\backgrounds");
+                Directory.CreateDirectory(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds");
             }
             comboBox1.SelectedIndex = 0;
             RilWrapper.RIL.Initialize();
@@ -1723,11 +1723,11 @@ namespace DeviceApplication3
             {
                 checkBox1.Checked = false;
             }
-            if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\records.dat"))
+            if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\records.dat"))
             {
                 try
                 {
-                    Opt = File.OpenText(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\records.dat");
+                    Opt = File.OpenText(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\records.dat");
                     string[] FullRecords;
                     string MetaOfRecords = Opt.ReadToEnd();
                     // records.dat holds entries ended by '=', with fields split by '|':
@@ -1765,11 +1765,11 @@ namespace DeviceApplication3
             GView.Nodes[GView.Nodes.Count - 1].ImageIndex = 1;
             GView.Nodes[0].Nodes.Add(mm.Find("Other w/o rules"));
             GView.Nodes[GView.Nodes.Count - 1].ImageIndex = 1;
-            if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\rules.dat"))
+            if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\rules.dat"))
             {
                 try
                 {
-                    Opt = File.OpenText(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\rules.dat");
+                    Opt = File.OpenText(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\rules.dat");
                     // rules.dat holds groups ended by '^'. Each group is "group|state" followed by
                     // "=member|state" items, e.g. "Family|0=Ann|4=Bob|5^".
                     String[] Value = Opt.ReadToEnd().Split('^');
@@ -1802,9 +1802,9 @@ namespace DeviceApplication3
                     GView.Nodes[GView.Nodes.Count - 1].ImageIndex = 1;
                 }
             }
-            if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\iSecretary.cfg"))
+            if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\iSecretary.cfg"))
             {
-                Opt = File.OpenText(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\iSecretary.cfg");
+                Opt = File.OpenText(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\iSecretary.cfg");
                 try
                 {
 
@@ -1836,9 +1836,9 @@ namespace DeviceApplication3
             for (int i = 0; i < mySession.Contacts.Items.Count; i++)
                 Contacts.Items.Add(mySession.Contacts.Items[i].FileAs);
             {
-                if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\events.dat"))
+                if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\events.dat"))
                 {
-                    StreamReader open = File.OpenText(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\events.dat");
+                    StreamReader open = File.OpenText(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\events.dat");
                     // Six lines per event: seconds since 1970-01-01, name, phone, SMS text, voice
                     // message path, sent flag. Example: 86400 reads as 1970-01-02 00:00.
                     while (!open.EndOfStream)
@@ -1884,7 +1884,7 @@ namespace DeviceApplication3
         /// </summary>
         private void SaveAll()
         {
-            StreamWriter file = File.CreateText(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\iSecretary.cfg");
+            StreamWriter file = File.CreateText(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\iSecretary.cfg");
             file.WriteLine(RecordBar.Value.ToString());
             file.WriteLine(DelayBar.Value.ToString());
             file.WriteLine(Convert.ToString(Speak.Checked));
@@ -1898,7 +1898,7 @@ namespace DeviceApplication3
             file.WriteLine(Convert.ToString(GView.Nodes[0].Nodes[0].ImageIndex));
             file.WriteLine(Convert.ToString(GView.Nodes[0].Nodes[1].ImageIndex));
             file.Close();
-            file = File.CreateText(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\records.dat");
+            file = File.CreateText(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\records.dat");
             for (int i = 0; i < treeView.Nodes.Count; i++)
             {
                 string base_str = "";
@@ -1911,7 +1911,7 @@ namespace DeviceApplication3
                 file.Write(base_str + "=");
             }
             file.Close();
-            file = File.CreateText(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\rules.dat");
+            file = File.CreateText(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\rules.dat");
             // Starts at 1 so the System group is left out; its two states go into iSecretary.cfg
             // above.
             for (int i = 1; i < GView.Nodes.Count; i++)
@@ -1927,7 +1927,7 @@ namespace DeviceApplication3
                 file.Write(base_str + "^");
             }
             file.Close();
-            StreamWriter open = File.CreateText(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\events.dat");
+            StreamWriter open = File.CreateText(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\events.dat");
             for (int i = 0; i < Eventss.Count; i++)
             {
                 TimeSpan span = Eventss[i].Date - new DateTime(1970, 1, 1);
@@ -1982,9 +1982,9 @@ namespace DeviceApplication3
             for (int i = 0; i < treeView.Nodes.Count; i++)
             {
 
-                if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\records\\" + md5(treeView.Nodes[i].Nodes[2].Text) + ".wav"))
+                if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\records\\" + md5(treeView.Nodes[i].Nodes[2].Text) + ".wav"))
                 {
-                    File.Delete(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\records\\" + md5(treeView.Nodes[i].Nodes[2].Text) + ".wav");
+                    File.Delete(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\records\\" + md5(treeView.Nodes[i].Nodes[2].Text) + ".wav");
                 }
             }
             treeView.Nodes.Clear();
@@ -1995,17 +1995,17 @@ namespace DeviceApplication3
             // Selecting any child deletes its whole entry together with the entry's recording.
             if (treeView.SelectedNode.Parent != null)
             {
-                if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\records\\" + md5(treeView.SelectedNode.Parent.Nodes[2].Text) + ".wav"))
+                if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\records\\" + md5(treeView.SelectedNode.Parent.Nodes[2].Text) + ".wav"))
                 {
-                    File.Delete(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\records\\" + md5(treeView.SelectedNode.Parent.Nodes[2].Text) + ".wav");
+                    File.Delete(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\records\\" + md5(treeView.SelectedNode.Parent.Nodes[2].Text) + ".wav");
                 }
                 treeView.SelectedNode.Parent.Remove();
             }
             else
             {
-                if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\records\\" + md5(treeView.SelectedNode.Nodes[2].Text) + ".wav"))
+                if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\records\\" + md5(treeView.SelectedNode.Nodes[2].Text) + ".wav"))
                 {
-                    File.Delete(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\records\\" + md5(treeView.SelectedNode.Nodes[2].Text) + ".wav");
+                    File.Delete(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\records\\" + md5(treeView.SelectedNode.Nodes[2].Text) + ".wav");
                 }
                 treeView.SelectedNode.Remove();
             }
@@ -2225,15 +2225,15 @@ namespace DeviceApplication3
             {
                 if (group.Text != "System")
                 {
-                    if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(group.Text) + ".wav"))
+                    if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(group.Text) + ".wav"))
                     {
-                        File.Delete(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(group.Text) + ".wav");
+                        File.Delete(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(group.Text) + ".wav");
                     }
                     foreach (TreeNode node in group.Nodes)
                     {
-                        if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(node.Text) + ".wav"))
+                        if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(node.Text) + ".wav"))
                         {
-                            File.Delete(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(node.Text) + ".wav");
+                            File.Delete(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(node.Text) + ".wav");
                         }
                     }
                 }
@@ -2265,18 +2265,18 @@ namespace DeviceApplication3
                     {
                         foreach (TreeNode node in GView.SelectedNode.Nodes)
                         {
-                            if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(node.Text) + ".wav"))
+                            if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(node.Text) + ".wav"))
                             {
-                                File.Delete(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(node.Text) + ".wav");
+                                File.Delete(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(node.Text) + ".wav");
                             }
                         }
                         GView.SelectedNode.Remove();
                     }
                     else
                     {
-                        if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(GView.SelectedNode.Text) + ".wav"))
+                        if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(GView.SelectedNode.Text) + ".wav"))
                         {
-                            File.Delete(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(GView.SelectedNode.Text) + ".wav");
+                            File.Delete(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(GView.SelectedNode.Text) + ".wav");
                         }
                         GView.SelectedNode.Remove();
                     }
@@ -2289,9 +2289,9 @@ namespace DeviceApplication3
         {
             if (GView.SelectedNode != null)
             {
-                if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(GView.SelectedNode.Text) + ".wav"))
+                if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(GView.SelectedNode.Text) + ".wav"))
                 {
-                    File.Delete(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(GView.SelectedNode.Text) + ".wav");
+                    File.Delete(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(GView.SelectedNode.Text) + ".wav");
                 }
             }
         }
@@ -2371,15 +2371,15 @@ namespace DeviceApplication3
             if (openFileDialog.FileName.Length > 0)
             {
                 // File.Copy does not overwrite, so an existing background must be removed first.
-                File.Copy(openFileDialog.FileName, Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\backgrounds\\" + md5(GView.SelectedNode.Text) + ".wav");
+                File.Copy(openFileDialog.FileName, Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(GView.SelectedNode.Text) + ".wav");
             }
         }
 
         private void menuItem6_Click(object sender, EventArgs e)
         {
-            if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\backgrounds\\" + md5(GView.SelectedNode.Text) + ".wav"))
+            if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(GView.SelectedNode.Text) + ".wav"))
             {
-                File.Delete(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\backgrounds\\" + md5(GView.SelectedNode.Text) + ".wav");
+                File.Delete(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(GView.SelectedNode.Text) + ".wav");
             }
         }
 
@@ -2394,7 +2394,7 @@ namespace DeviceApplication3
             if (e.Node.Text == mm.Find("Play!"))
             {
                 // Plays the recording keyed by the entry's date line, child [2].
-                Sound sound = new Sound(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\records\\" + md5(e.Node.Parent.Nodes[2].Text) + ".wav");
+                Sound sound = new Sound(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\records\\" + md5(e.Node.Parent.Nodes[2].Text) + ".wav");
 
                 sound.Play();
             }
@@ -2478,7 +2478,7 @@ namespace DeviceApplication3
             if ((GView.SelectedNode != null) && (File.Exists(openFileDialog.FileName)))
             {
                 // File.Copy does not overwrite, so an existing template must be cleared first.
-                File.Copy(openFileDialog.FileName, Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\templates\\" + md5(GView.SelectedNode.Text) + ".wav");
+                File.Copy(openFileDialog.FileName, Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(GView.SelectedNode.Text) + ".wav");
             }
         }
 
