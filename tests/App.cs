@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using DeviceApplication3;
+using Stubs;
+
+namespace Tests
+{
+    /// <summary>Starts MainForm as Main does, in a clean program folder, and reaches its parts.</summary>
+    static class App
+    {
+        public static string Dir { get { return Path.GetDirectoryName(typeof(MainForm).Assembly.Location); } }
+
+        public static string File(string name) { return Path.Combine(Dir, name); }
+
+        public static void Clean()
+        {
+            foreach (string name in new[] { "records.dat", "rules.dat", "iSecretary.cfg", "events.dat", "lang.txt" })
+                System.IO.File.Delete(File(name));
+            foreach (string dir in new[] { "records", "backgrounds", "device" })
+                if (Directory.Exists(File(dir))) Directory.Delete(File(dir), true);
+            foreach (string wav in Directory.GetFiles(File("templates")))
+                if (Path.GetFileName(wav) != "beep.wav") System.IO.File.Delete(wav);
+            Device.Reset();
+            MainForm.Eventss.Clear();
+        }
+
+        public static MainForm Start()
+        {
+            MainForm form = new MainForm();
+            form.Show();
+            Pump(200);
+            return form;
+        }
+
+        public static void Pump(int ms)
+        {
+            Until(() => false, ms);
+        }
+
+        public static bool Until(Func<bool> done, int ms = 8000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(ms);
+            while (DateTime.Now < end)
+            {
+                Application.DoEvents();
+                if (done()) return true;
+                Thread.Sleep(10);
+            }
+            return false;
+        }
+
+        public static T Get<T>(object o, string field)
+        {
+            return (T)o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
+        }
+
+        public static object Call(object o, string method, params object[] args)
+        {
+            return o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(o, args);
+        }
+
+        public static void Click(object o, string handler)
+        {
+            Call(o, handler, null, EventArgs.Empty);
+        }
+    }
+}
