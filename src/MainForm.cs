@@ -2022,6 +2022,7 @@ namespace DeviceApplication3
            
             massaga_new = 0;
             notification.Visible = false;
+            Visible = true;
             Activate();
             tabControl1.SelectedIndex = 0;
         }

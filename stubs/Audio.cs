@@ -36,7 +36,8 @@ namespace Stubs
             {
                 float[] samples = new float[4096];
                 int n;
-                while ((n = heard.Read(samples, 0, samples.Length)) > 0)
+                // Take(length) takes everything when length is under one sample.
+                while ((int)(length.TotalSeconds * rate) > 0 && (n = heard.Read(samples, 0, samples.Length)) > 0)
                 {
                     if (format.BitsPerSample == 16) writer.WriteSamples(samples, 0, n);
                     else

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -25,6 +26,28 @@ namespace Tests
                 if (Path.GetFileName(wav) != "beep.wav") System.IO.File.Delete(wav);
             Device.Reset();
             MainForm.Eventss.Clear();
+            output = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(output));
+        }
+
+        static StringWriter output;
+
+        /// <summary>The device lines printed since Clean, without their "device: ".</summary>
+        public static string[] Log()
+        {
+            return output.ToString().Split('\n').Where(l => l.StartsWith("device: ")).Select(l => l.Substring(8)).ToArray();
+        }
+
+        /// <summary>The file that MainForm keeps for a text, e.g. Wav(f, "templates", "Ann").</summary>
+        public static string Wav(MainForm f, string folder, string text)
+        {
+            return Dir + "\\" + folder + "\\" + (string)Call(f, "md5", text) + ".wav";
+        }
+
+        /// <summary>Runs an action on another thread after a while, as the phone's user or caller would.</summary>
+        public static void Later(int ms, Action action)
+        {
+            new Thread(() => { Thread.Sleep(ms); action(); }).Start();
         }
 
         public static MainForm Start()
