@@ -148,7 +148,7 @@ namespace DeviceApplication3
             // label5
             // 
             this.label5.Location = new System.Drawing.Point(3, 215);
-            this.label5.Size = new System.Drawing.Size(70, 20);
+            this.label5.Size = new System.Drawing.Size(73, 30);
             this.label5.Text = "Voice message:";
             // 
             // VoiceMessage
@@ -188,6 +188,7 @@ namespace DeviceApplication3
             // sms_voice
             // 
             this.ClientSize = new System.Drawing.Size(240, 268);
+            this.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Regular);
             this.Controls.Add(this.EventsList);
             this.Controls.Add(this.label1);
             this.Controls.Add(this.EventName);
