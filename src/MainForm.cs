@@ -2224,7 +2224,7 @@ namespace DeviceApplication3
         {
             foreach (TreeNode group in GView.Nodes)
             {
-                if (group.Text != "System")
+                if (group.Text != mm.Find("System"))
                 {
                     if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(group.Text) + ".wav"))
                     {
@@ -2457,7 +2457,7 @@ namespace DeviceApplication3
         /// </summary>
         private void GView_AfterSelect(object sender, TreeViewEventArgs e)
         {
-            if ((GView.SelectedNode.Text == "Other w/o Caller ID") || (GView.SelectedNode.Text == "Other w/o rules"))
+            if ((GView.SelectedNode.Text == mm.Find("Other w/o Caller ID")) || (GView.SelectedNode.Text == mm.Find("Other w/o rules")))
             {
                 button1.Enabled = false;
                 button2.Enabled = false;

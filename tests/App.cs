@@ -44,6 +44,27 @@ namespace Tests
             return Dir + "\\" + folder + "\\" + (string)Call(f, "md5", text) + ".wav";
         }
 
+        /// <summary>Runs open, which shows a modal box or file dialog, and closes that box from inside its
+        /// loop; returns the box's message.</summary>
+        public static string Dismiss(Action open)
+        {
+            string text = null;
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                Form box = Application.OpenForms.Cast<Form>().LastOrDefault(w => w.Modal);
+                if (box == null) return;
+                timer.Stop();
+                FieldInfo message = box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                text = message != null ? (string)message.GetValue(box) : box.Text;
+                box.Close();
+            };
+            timer.Start();
+            open();
+            timer.Dispose();
+            return text;
+        }
+
         /// <summary>Runs an action on another thread after a while, as the phone's user or caller would.</summary>
         public static void Later(int ms, Action action)
         {
@@ -77,7 +98,9 @@ namespace Tests
 
         public static T Get<T>(object o, string field)
         {
-            return (T)o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
+            Type type = o.GetType();
+            while (type.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance) == null) type = type.BaseType;
+            return (T)type.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
         }
 
         public static object Call(object o, string method, params object[] args)
