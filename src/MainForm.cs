@@ -1504,6 +1504,8 @@ namespace DeviceApplication3
             this.Closing += new System.ComponentModel.CancelEventHandler(this.MainForm_Closing);
             this.Load += new System.EventHandler(this.MainForm_Load);
             this.Activated += new System.EventHandler(this.MainForm_Activated);
+            // Mono raises no Activated when the form first shows; Shown stands in for that first activation.
+            this.Shown += new System.EventHandler(this.MainForm_Activated);
             this.Controls.Add(this.tabControl1);
             this.tabPage3.ResumeLayout(false);
             this.tabPage2.ResumeLayout(false);

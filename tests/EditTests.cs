@@ -244,7 +244,6 @@ namespace Tests
             Get<CheckBox>(f, "hider").Checked = true;
             Click(f, "menuItem11_Click");
             MainForm g = Start();
-            Call(g, "MainForm_Activated", null, EventArgs.Empty);
             Pump(300);
             Assert.False(g.Visible);
             g.Show();
