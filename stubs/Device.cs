@@ -25,8 +25,8 @@ namespace Stubs
         static Thread console;
 
         public static PhoneState State { get; private set; }
-        public static string CallerNumber { get; private set; }
-        public static string CallerName { get; private set; }
+        internal static string CallerNumber { get; private set; }
+        internal static string CallerName { get; private set; }
         public static bool SpeakerOn { get; private set; }
         public static bool MicMuted { get; private set; }
 
@@ -53,9 +53,9 @@ namespace Stubs
             {
                 if (dispatcher == null)
                 {
+                    // Making its handle ties the hidden control to this thread's message loop.
                     dispatcher = new Control();
-                    dispatcher.CreateControl();
-                    IntPtr handle = dispatcher.Handle;
+                    _ = dispatcher.Handle;
                     device_register(keys, System.Drawing.SystemIcons.Application.Handle, Path.Combine(Folder, "StartUp"));
                     if (console == null)
                     {
@@ -139,7 +139,7 @@ namespace Stubs
         }
 
         /// <summary>An outgoing call, answered at once by the far side.</summary>
-        public static void Call(string number)
+        internal static void Call(string number)
         {
             lock (sync)
             {
@@ -152,13 +152,13 @@ namespace Stubs
             Raise(80);
         }
 
-        public static void ToggleSpeaker()
+        internal static void ToggleSpeaker()
         {
             SpeakerOn = !SpeakerOn;
             Print("speaker " + (SpeakerOn ? "on" : "off"));
         }
 
-        public static void Mute()
+        internal static void Mute()
         {
             MicMuted = true;
             Print("microphone muted");

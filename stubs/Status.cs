@@ -17,8 +17,6 @@ namespace Microsoft.WindowsMobile.Status
 
     public class ChangeEventArgs : EventArgs
     {
-        public ChangeEventArgs(object newValue) { NewValue = newValue; }
-        public object NewValue { get; private set; }
     }
 
     public delegate void ChangeEventHandler(object sender, ChangeEventArgs args);
@@ -30,11 +28,11 @@ namespace Microsoft.WindowsMobile.Status
             Property = property;
             Device.Register(this);
         }
-        public SystemProperty Property { get; private set; }
+        internal SystemProperty Property { get; private set; }
         public event ChangeEventHandler Changed;
         internal void Raise()
         {
-            if (Changed != null) Changed(this, new ChangeEventArgs(GetValue(Property)));
+            if (Changed != null) Changed(this, new ChangeEventArgs());
         }
         public static object GetValue(SystemProperty property) { return Device.GetValue(property); }
         public static bool PhoneIncomingCall { get { return Device.State == PhoneState.Ringing; } }
