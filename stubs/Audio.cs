@@ -15,9 +15,9 @@ namespace Stubs
             using (WaveFileReader reader = new WaveFileReader(file)) return reader.TotalTime;
         }
 
-        internal static void Play(string file)
+        internal static void Play(string file, TimeSpan length)
         {
-            Device.Print("playing " + file + " (" + (int)Length(file).TotalMilliseconds + " ms)");
+            Device.Print("playing " + file + " (" + (int)length.TotalMilliseconds + " ms)");
         }
 
         /// <summary>Writes what the microphone heard for that long as a WAV; format null keeps mic.wav's.</summary>
@@ -36,8 +36,9 @@ namespace Stubs
             {
                 float[] samples = new float[4096];
                 int n;
-                // Take(length) takes everything when length is under one sample.
-                while ((int)(length.TotalSeconds * rate) > 0 && (n = heard.Read(samples, 0, samples.Length)) > 0)
+                // Take(length) takes everything when length is under one sample, so such a recording stays empty.
+                bool empty = (int)(length.TotalSeconds * rate) == 0;
+                while (!empty && (n = heard.Read(samples, 0, samples.Length)) > 0)
                 {
                     if (format.BitsPerSample == 16) writer.WriteSamples(samples, 0, n);
                     else
@@ -62,7 +63,7 @@ namespace PInvokeLibrary
         {
             if (!File.Exists(file)) throw new FileNotFoundException(file);
             length = Wav.Length(file);
-            Wav.Play(file);
+            Wav.Play(file, length);
         }
         public uint Milliseconds() { return (uint)length.TotalMilliseconds; }
         public void Dispose() { }
@@ -101,8 +102,9 @@ namespace PInvokeLibrary
             if (!File.Exists(file)) return;
             Stop();
             playing = this;
-            until = DateTime.Now + Wav.Length(file);
-            Wav.Play(file);
+            TimeSpan length = Wav.Length(file);
+            until = DateTime.Now + length;
+            Wav.Play(file, length);
         }
         public void Stop()
         {
