@@ -352,14 +352,6 @@ namespace DeviceApplication3
             // alone, and so is a call already in progress.
             if (menuItem1.Text == mm.Find("Off") && SystemState.PhoneIncomingCall && !is_blacked(PhoneNum) && !is_ignored(PhoneNum) && !is_blacked(PN) && !is_ignored(PN) && !SystemState.PhoneCallTalking)
             {
-                if (SmsTimer.Enabled)
-                {
-                    SmsTimer.Enabled = false;
-                }
-                else
-                {
-                    SmsTimer.Enabled = true;
-                }
                 if (SystemState.PhoneIncomingCall)
                 {
                     PhoneName = (string)SystemState.GetValue((SystemProperty)101);

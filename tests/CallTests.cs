@@ -174,6 +174,20 @@ namespace Tests
         }
 
         [Fact]
+        public void SmsTimerRunsAgainAfterAnAnsweredAndAnAbandonedCall()
+        {
+            MainForm f = Answering();
+            Answered(f, "5550100", "Ann");
+            Assert.True(Get<Timer>(f, "SmsTimer").Enabled);
+            Get<TrackBar>(f, "DelayBar").Value = 1;
+            Later(300, Device.HangUp);
+            Device.Ring("5550199", "Zed");
+            Pump(1500);
+            Assert.True(Get<Timer>(f, "SmsTimer").Enabled);
+            f.Dispose();
+        }
+
+        [Fact]
         public void GreetingIsRecordedAndPlayed()
         {
             MainForm f = Answering();
