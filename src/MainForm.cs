@@ -1358,6 +1358,7 @@ namespace DeviceApplication3
             // 
             // button7
             // 
+            this.button7.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Regular);
             this.button7.Location = new System.Drawing.Point(172, 37);
             this.button7.Name = "button7";
             this.button7.Size = new System.Drawing.Size(59, 20);
@@ -1411,6 +1412,7 @@ namespace DeviceApplication3
             // 
             // button3
             // 
+            this.button3.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Regular);
             this.button3.Location = new System.Drawing.Point(161, 218);
             this.button3.Name = "button3";
             this.button3.Size = new System.Drawing.Size(72, 20);
@@ -1420,6 +1422,7 @@ namespace DeviceApplication3
             // 
             // button2
             // 
+            this.button2.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Regular);
             this.button2.Location = new System.Drawing.Point(85, 218);
             this.button2.Name = "button2";
             this.button2.Size = new System.Drawing.Size(69, 20);
@@ -1429,6 +1432,7 @@ namespace DeviceApplication3
             // 
             // button1
             // 
+            this.button1.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Regular);
             this.button1.Location = new System.Drawing.Point(7, 218);
             this.button1.Name = "button1";
             this.button1.Size = new System.Drawing.Size(72, 20);
