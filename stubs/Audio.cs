@@ -1,6 +1,7 @@
 // Stand-ins for the phone's audio: WaveOut, WaveIn, Sound and SpeakerPhone (PInvokeLibrary),
 // Recorder and Player (OpenNETCF.Multimedia.Audio), and RIL (RilWrapper). Playing prints a
-// device line; the microphone is the device folder's mic.wav (silence without it).
+// device line, WaveOut's with the volume it was given; the microphone is the device folder's
+// mic.wav (silence without it).
 using System;
 using System.IO;
 using NAudio.Wave;
@@ -15,9 +16,10 @@ namespace Stubs
             using (WaveFileReader reader = new WaveFileReader(file)) return reader.TotalTime;
         }
 
-        internal static void Play(string file, TimeSpan length)
+        /// <summary>Prints the playing line; detail, such as ", volume 30000", goes inside its brackets.</summary>
+        internal static void Play(string file, TimeSpan length, string detail)
         {
-            Device.Print("playing " + file + " (" + (int)length.TotalMilliseconds + " ms)");
+            Device.Print("playing " + file + " (" + (int)length.TotalMilliseconds + " ms" + detail + ")");
         }
 
         /// <summary>Writes what the microphone heard for that long as a WAV; format null keeps mic.wav's.</summary>
@@ -63,7 +65,7 @@ namespace PInvokeLibrary
         {
             if (!File.Exists(file)) throw new FileNotFoundException(file);
             length = Wav.Length(file);
-            Wav.Play(file, length);
+            Wav.Play(file, length, ", volume " + volume);
         }
         public uint Milliseconds() { return (uint)length.TotalMilliseconds; }
         public void Dispose() { }
@@ -104,7 +106,7 @@ namespace PInvokeLibrary
             playing = this;
             TimeSpan length = Wav.Length(file);
             until = DateTime.Now + length;
-            Wav.Play(file, length);
+            Wav.Play(file, length, "");
         }
         public void Stop()
         {
