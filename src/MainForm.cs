@@ -344,6 +344,12 @@ namespace DeviceApplication3
 
             PN = (string)SystemState.GetValue((SystemProperty)101);
             if (PN == null) PN = mm.Find("No name");
+            // A call taken by hand looks up its background by this caller, not by an earlier one.
+            if (SystemState.PhoneIncomingCall)
+            {
+                PhoneName = PN;
+                telephone = PhoneNum;
+            }
 
             OutGoingMessage = false;
             if (SystemState.PhoneIncomingCall) keybd_event_flag = false;
@@ -438,6 +444,7 @@ namespace DeviceApplication3
                             if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(PhoneName) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
                             else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(PhoneName) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
                             System.Threading.Thread.Sleep((int)wo.Milliseconds());
+                            wo.Dispose();
                         }
                     }
                     else
@@ -452,6 +459,7 @@ namespace DeviceApplication3
                                 if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(telephone) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
                                 else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(telephone) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
                                 System.Threading.Thread.Sleep((int)wo.Milliseconds());
+                                wo.Dispose();
                             }
                         }
                         else
@@ -475,6 +483,7 @@ namespace DeviceApplication3
                                                 if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(d.Text) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
                                                 else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(d.Text) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
                                                 System.Threading.Thread.Sleep((int)wo.Milliseconds());
+                                                wo.Dispose();
                                             }
                                         }
                                     }
@@ -538,6 +547,7 @@ namespace DeviceApplication3
                         if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(PhoneName) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
                         else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(PhoneName) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
                         System.Threading.Thread.Sleep((int)wo.Milliseconds());
+                        wo.Dispose();
                     }
                     else
                     {
@@ -545,6 +555,7 @@ namespace DeviceApplication3
                         if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(telephone) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
                         else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(telephone) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
                         System.Threading.Thread.Sleep((int)wo.Milliseconds());
+                        wo.Dispose();
                     }
                 }
                 else
@@ -563,6 +574,7 @@ namespace DeviceApplication3
                                     if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(d.Text) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
                                     else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(d.Text) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
                                     System.Threading.Thread.Sleep((int)wo.Milliseconds());
+                                    wo.Dispose();
                                     found_template = true;
                                     break;
                                 }
@@ -580,6 +592,7 @@ namespace DeviceApplication3
                             if (MegaBuffer.Checked) wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(mm.Find("System")) + ".wav", 4194304, 65535, 65535, (uint)spv.Value);
                             else wo.Play(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(mm.Find("System")) + ".wav", 2097152, 65535, 65535, (uint)spv.Value);
                             System.Threading.Thread.Sleep((int)wo.Milliseconds());
+                            wo.Dispose();
                         }
                     }
                 }
@@ -684,7 +697,7 @@ namespace DeviceApplication3
                 spec_Second = 0;
                 timer.Enabled = true;
             }
-            else if (menuItem1.Text == mm.Find("Off") && keybd_event_flag)
+            else if (keybd_event_flag && !SystemState.PhoneCallTalking)
             {
                 if (Speak.Checked)
                 {
@@ -707,6 +720,7 @@ namespace DeviceApplication3
                     else
                     {
                         if (Wi != null) Wi.Save(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\records\\" + md5(treeView.Nodes[0].Nodes[2].Text) + ".wav");
+                        if (Wi != null) Wi.Dispose();
                         Wi = null;
                     }
                 }
@@ -1753,6 +1767,7 @@ namespace DeviceApplication3
                 catch
                 {
                     // Any malformed entry drops the whole list, not just that entry.
+                    if (Opt != null) Opt.Close();
                     treeView.Nodes.Clear();
                 }
             }
@@ -1792,6 +1807,7 @@ namespace DeviceApplication3
                 catch
                 {
                     // A malformed rules file leaves only the System group.
+                    if (Opt != null) Opt.Close();
                     GView.Nodes.Clear();
                     GView.Nodes.Add(mm.Find("System"));
                     GView.Nodes[0].Nodes.Add(mm.Find("Other w/o Caller ID"));
@@ -1839,17 +1855,24 @@ namespace DeviceApplication3
                     StreamReader open = File.OpenText(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\events.dat");
                     // Six lines per event: seconds since 1970-01-01, name, phone, SMS text, voice
                     // message path, sent flag. Example: 86400 reads as 1970-01-02 00:00.
-                    while (!open.EndOfStream)
+                    try
                     {
-                        Event Ev = new Event();
-                        DateTime s = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-                        Ev.Date = s.AddSeconds((double)Convert.ToInt32(open.ReadLine()));
-                        Ev.name = open.ReadLine();
-                        Ev.phone = open.ReadLine();
-                        Ev.smstext = open.ReadLine();
-                        Ev.voicemessage = open.ReadLine();
-                        Ev.sent = Convert.ToBoolean(open.ReadLine());
-                        Eventss.Add(Ev);
+                        while (!open.EndOfStream)
+                        {
+                            Event Ev = new Event();
+                            DateTime s = new DateTime(1970, 1, 1, 0, 0, 0, 0);
+                            Ev.Date = s.AddSeconds((double)Convert.ToInt32(open.ReadLine()));
+                            Ev.name = open.ReadLine();
+                            Ev.phone = open.ReadLine();
+                            Ev.smstext = open.ReadLine();
+                            Ev.voicemessage = open.ReadLine();
+                            Ev.sent = bool.Parse(open.ReadLine());
+                            Eventss.Add(Ev);
+                        }
+                    }
+                    catch
+                    {
+                        // A truncated or malformed event ends the reading; the events before it stay.
                     }
                     open.Close();
                 }
@@ -1990,6 +2013,7 @@ namespace DeviceApplication3
 
         private void menuItem5_Click(object sender, EventArgs e)
         {
+            if (treeView.SelectedNode == null) return;
             // Selecting any child deletes its whole entry together with the entry's recording.
             if (treeView.SelectedNode.Parent != null)
             {
@@ -2303,11 +2327,10 @@ namespace DeviceApplication3
                 {
                     if (GView.SelectedNode.Index > 0)
                     {
-                        // Moves a member up by copying its text in above it and removing the
+                        // Moves a member up by copying it in above it and removing the
                         // original. Example: a member at 3 gets a copy at 2, the original moves to
-                        // 4, and temp picks index 2. Only the text is copied, so the moved
-                        // member's rule state returns to the tree default.
-                        GView.Nodes[GView.SelectedNode.Parent.Index].Nodes.Insert(GView.SelectedNode.Index - 1, new TreeNode(GView.SelectedNode.Text));
+                        // 4, and temp picks index 2. The copy keeps the member's rule state.
+                        GView.Nodes[GView.SelectedNode.Parent.Index].Nodes.Insert(GView.SelectedNode.Index - 1, (TreeNode)GView.SelectedNode.Clone());
                         TreeNode temp = GView.Nodes[GView.SelectedNode.Parent.Index].Nodes[GView.SelectedNode.Index - 2];
                         GView.SelectedNode.Remove();
                         GView.SelectedNode = temp;
@@ -2326,7 +2349,7 @@ namespace DeviceApplication3
                     {
                         // Down: a member at 3 gets a copy at 5. Once the original is removed, the
                         // copy sits at 4.
-                        GView.Nodes[GView.SelectedNode.Parent.Index].Nodes.Insert(GView.SelectedNode.Index + 2, new TreeNode(GView.SelectedNode.Text));
+                        GView.Nodes[GView.SelectedNode.Parent.Index].Nodes.Insert(GView.SelectedNode.Index + 2, (TreeNode)GView.SelectedNode.Clone());
                         TreeNode temp = GView.Nodes[GView.SelectedNode.Parent.Index].Nodes[GView.SelectedNode.Index + 2];
                         GView.SelectedNode.Remove();
                         GView.SelectedNode = temp;
@@ -2366,16 +2389,16 @@ namespace DeviceApplication3
 
         private void menuItem8_Click(object sender, EventArgs e)
         {
-            openFileDialog.ShowDialog();
-            if (openFileDialog.FileName.Length > 0)
+            if (openFileDialog.ShowDialog() == DialogResult.OK && GView.SelectedNode != null)
             {
-                // File.Copy does not overwrite, so an existing background must be removed first.
-                File.Copy(openFileDialog.FileName, Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(GView.SelectedNode.Text) + ".wav");
+                // An existing background is replaced.
+                File.Copy(openFileDialog.FileName, Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(GView.SelectedNode.Text) + ".wav", true);
             }
         }
 
         private void menuItem6_Click(object sender, EventArgs e)
         {
+            if (GView.SelectedNode == null) return;
             if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(GView.SelectedNode.Text) + ".wav"))
             {
                 File.Delete(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(GView.SelectedNode.Text) + ".wav");
@@ -2473,11 +2496,10 @@ namespace DeviceApplication3
 
         private void menuItem24_Click(object sender, EventArgs e)
         {
-            openFileDialog.ShowDialog();
-            if ((GView.SelectedNode != null) && (File.Exists(openFileDialog.FileName)))
+            if ((openFileDialog.ShowDialog() == DialogResult.OK) && (GView.SelectedNode != null) && (File.Exists(openFileDialog.FileName)))
             {
-                // File.Copy does not overwrite, so an existing template must be cleared first.
-                File.Copy(openFileDialog.FileName, Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(GView.SelectedNode.Text) + ".wav");
+                // An existing template is replaced.
+                File.Copy(openFileDialog.FileName, Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(GView.SelectedNode.Text) + ".wav", true);
             }
         }
 

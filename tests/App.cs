@@ -45,8 +45,8 @@ namespace Tests
         }
 
         /// <summary>Runs open, which shows a modal box or file dialog, and closes that box from inside its
-        /// loop; returns the box's message.</summary>
-        public static string Dismiss(Action open)
+        /// loop (with its accept button where ok is set); returns the box's message.</summary>
+        public static string Dismiss(Action open, bool ok = false)
         {
             string text = null;
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
@@ -57,7 +57,8 @@ namespace Tests
                 timer.Stop();
                 FieldInfo message = box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                 text = message != null ? (string)message.GetValue(box) : box.Text;
-                box.Close();
+                if (ok) box.AcceptButton.PerformClick();
+                else box.Close();
             };
             timer.Start();
             open();

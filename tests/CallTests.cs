@@ -157,6 +157,30 @@ namespace Tests
             Pump(300);
             Assert.True(Log().Count(l => l.StartsWith("playing " + Wav(f, "backgrounds", "Ann"))) >= 2);
             Assert.Equal(0, Records(f).Count);
+            Click(f, "menuItem1_Click");
+            System.IO.File.Copy(App.File("templates/beep.wav"), Wav(f, "backgrounds", "5550101"));
+            int from = Log().Length;
+            Later(300, Device.Answer);
+            Later(1000, Device.HangUp);
+            Device.Ring("5550101", null);
+            Assert.True(Until(() => Log().Skip(from).Contains("call ended")));
+            Pump(300);
+            Assert.StartsWith("playing " + Wav(f, "backgrounds", "5550101"), Log().Skip(from).First(l => l.StartsWith("playing")));
+            f.Dispose();
+        }
+
+        [Fact]
+        public void AutoAnswerTurnedOffDuringTheRecordingStillEndsAndSavesIt()
+        {
+            MainForm f = Answering();
+            Get<TrackBar>(f, "RecordBar").Value = 5;
+            Device.Ring("5550100", "Ann");
+            Assert.True(Until(() => Log().Contains("recording")));
+            Click(f, "menuItem1_Click");
+            Device.HangUp();
+            Assert.True(Until(() => Log().Any(l => l.StartsWith("saved "))));
+            Assert.False(Get<Timer>(f, "timer").Enabled);
+            Assert.Equal(4, Records(f)[0].Nodes.Count);
             f.Dispose();
         }
 

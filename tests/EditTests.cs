@@ -54,6 +54,8 @@ namespace Tests
             Device.HangUp();
             records.SelectedNode = records.Nodes[0].Nodes[2];
             Click(f, "menuItem5_Click");
+            records.SelectedNode = null;
+            Click(f, "menuItem5_Click");
             Assert.Equal("Bob,Carl", string.Join(",", records.Nodes.Cast<TreeNode>().Select(n => n.Text)));
             Assert.False(System.IO.File.Exists(Wav(f, "records", "Date: 1")));
             Click(f, "menuItem4_Click");
@@ -65,7 +67,7 @@ namespace Tests
         [Fact]
         public void GroupsAndMembersAreAddedMovedAndDeleted()
         {
-            System.IO.File.WriteAllText(App.File("rules.dat"), "Family|1=Ann|0=Bob|4^");
+            System.IO.File.WriteAllText(App.File("rules.dat"), "Family|1=Ann|5=Bob|4^");
             MainForm f = Start();
             TextBox group = Get<TextBox>(f, "Groups");
             ComboBox contact = Get<ComboBox>(f, "Contacts");
@@ -92,6 +94,7 @@ namespace Tests
             Select(f, "Family>Ann");
             Click(f, "menuItem15_Click");
             Assert.Equal("System(Other w/o Caller ID,Other w/o rules) Work(Carl) Family(Bob,Dan,Ann) Club()", Tree(Rules(f)));
+            Assert.Equal(new[] { 4, 0, 5 }, Rules(f).Nodes[2].Nodes.Cast<TreeNode>().Select(n => n.ImageIndex));
             foreach (string text in new[] { "Bob", "Ann", "Family", "System" }) System.IO.File.Copy(App.File("templates/beep.wav"), Wav(f, "templates", text));
             Select(f, "Family>Bob");
             Click(f, "menuItem13_Click");
@@ -151,13 +154,20 @@ namespace Tests
             Second(wav);
             Select(f, "Family>Ann");
             dialog.FileName = wav;
-            Dismiss(() => Click(f, "menuItem8_Click"));
+            Dismiss(() => Click(f, "menuItem8_Click"), true);
+            Dismiss(() => Click(f, "menuItem8_Click"), true);
             Assert.True(System.IO.File.Exists(Wav(f, "backgrounds", "Ann")));
             Click(f, "menuItem6_Click");
+            Dismiss(() => Click(f, "menuItem8_Click"));
             Assert.False(System.IO.File.Exists(Wav(f, "backgrounds", "Ann")));
-            dialog.FileName = wav;
             Dismiss(() => Click(f, "menuItem24_Click"));
+            Assert.False(System.IO.File.Exists(Wav(f, "templates", "Ann")));
+            Dismiss(() => Click(f, "menuItem24_Click"), true);
+            Dismiss(() => Click(f, "menuItem24_Click"), true);
             Assert.Equal(new FileInfo(wav).Length, new FileInfo(Wav(f, "templates", "Ann")).Length);
+            Rules(f).SelectedNode = null;
+            Dismiss(() => Click(f, "menuItem8_Click"), true);
+            Click(f, "menuItem6_Click");
             f.Dispose();
         }
 

@@ -67,9 +67,12 @@ namespace Tests
         {
             System.IO.File.WriteAllText(App.File("records.dat"), "Ann|Phone #: 1=Bob=");
             System.IO.File.WriteAllText(App.File("rules.dat"), "Family|x=Ann|4^");
+            System.IO.File.WriteAllLines(App.File("events.dat"), new[] { "86400", "Ann", "5550100", "Hello", "", "False", "172800", "Bob" });
             MainForm f = Start();
             Assert.Equal("", Records(f));
             Assert.Equal("System|1(Other w/o Caller ID|-1,Other w/o rules|-1)", Rules(f));
+            Assert.Equal("Ann", MainForm.Eventss.Single().name);
+            Assert.True(Get<NotifyIcon>(Get<object>(f, "Ni"), "trayIcon").Visible);
             f.Dispose();
         }
 
