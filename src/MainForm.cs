@@ -344,15 +344,15 @@ namespace DeviceApplication3
 
             PN = (string)SystemState.GetValue((SystemProperty)101);
             if (PN == null) PN = mm.Find("No name");
-            // A call taken by hand looks up its background by this caller, not by an earlier one.
+
+            OutGoingMessage = false;
             if (SystemState.PhoneIncomingCall)
             {
+                keybd_event_flag = false;
+                // A call taken by hand looks up its background by this caller, not by an earlier one.
                 PhoneName = PN;
                 telephone = PhoneNum;
             }
-
-            OutGoingMessage = false;
-            if (SystemState.PhoneIncomingCall) keybd_event_flag = false;
             // Auto-answer is on while menuItem1 reads "Off", because its text names the action a
             // click would take. Callers who are blacked or ignored, by number or by name, are left
             // alone, and so is a call already in progress.
@@ -719,8 +719,11 @@ namespace DeviceApplication3
                     }
                     else
                     {
-                        if (Wi != null) Wi.Save(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\records\\" + md5(treeView.Nodes[0].Nodes[2].Text) + ".wav");
-                        if (Wi != null) Wi.Dispose();
+                        if (Wi != null)
+                        {
+                            Wi.Save(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\records\\" + md5(treeView.Nodes[0].Nodes[2].Text) + ".wav");
+                            Wi.Dispose();
+                        }
                         Wi = null;
                     }
                 }
