@@ -64,7 +64,7 @@ namespace DeviceApplication3
         StreamReader Opt;
         Label label15;
         Notification notification;
-        uint massaga_new;
+        uint new_messages;
         bool OutGoingMessage;
         string PathForOutgoingmessage = "";
         Recorder Rec;
@@ -737,11 +737,11 @@ namespace DeviceApplication3
                 treeView.Nodes[0].Nodes[3].ImageIndex = 2;
 
                 // Counts unseen messages until the notification is answered.
-                massaga_new++;
+                new_messages++;
                 SaveAll();
                 StringBuilder nt = new StringBuilder();
                 nt.Append("<html><body>");
-                nt.Append(mm.Find("You have ") + massaga_new + mm.Find(" voice message(s)") + ".<br>");
+                nt.Append(mm.Find("You have ") + new_messages + mm.Find(" voice message(s)") + ".<br>");
                 // Submitting this form raises ResponseSubmitted, which clears the count and shows
                 // the Records tab.
                 nt.Append("<form method='GET' action=notify>");
@@ -2045,7 +2045,7 @@ namespace DeviceApplication3
         private void notification_ResponseSubmitted(object sender, ResponseSubmittedEventArgs e)
         {
            
-            massaga_new = 0;
+            new_messages = 0;
             notification.Visible = false;
             Visible = true;
             Activate();

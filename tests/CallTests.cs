@@ -71,7 +71,7 @@ namespace Tests
             f.Hide();
             Get<TabControl>(f, "tabControl1").SelectedIndex = 2;
             bubble.Controls.OfType<Button>().Single(b => b.Text == "View").PerformClick();
-            Assert.Equal(0u, Get<uint>(f, "massaga_new"));
+            Assert.Equal(0u, Get<uint>(f, "new_messages"));
             Assert.True(f.Visible);
             Assert.Equal(0, Get<TabControl>(f, "tabControl1").SelectedIndex);
             Assert.False(Get<Microsoft.WindowsCE.Forms.Notification>(f, "notification").Visible);
@@ -79,7 +79,7 @@ namespace Tests
             bubble = Application.OpenForms.Cast<Form>().Last(w => w != f && w.Text == "iSecretary");
             bubble.Controls.OfType<Button>().Single(b => b.Text == "Cancel").PerformClick();
             Assert.False(Get<Microsoft.WindowsCE.Forms.Notification>(f, "notification").Visible);
-            Assert.Equal(1u, Get<uint>(f, "massaga_new"));
+            Assert.Equal(1u, Get<uint>(f, "new_messages"));
             f.Dispose();
         }
 
