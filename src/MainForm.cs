@@ -1336,7 +1336,7 @@ namespace DeviceApplication3
             this.RecordBar.TabIndex = 4;
             this.RecordBar.TickFrequency = 10;
             this.RecordBar.Value = 2;
-            this.RecordBar.ValueChanged += new System.EventHandler(this.trackBar2_ValueChanged);
+            this.RecordBar.ValueChanged += new System.EventHandler(this.RecordBar_ValueChanged);
             // 
             // label4
             // 
@@ -1355,7 +1355,7 @@ namespace DeviceApplication3
             this.DelayBar.TabIndex = 7;
             this.DelayBar.TickFrequency = 5;
             this.DelayBar.Value = 2;
-            this.DelayBar.ValueChanged += new System.EventHandler(this.trackBar1_ValueChanged);
+            this.DelayBar.ValueChanged += new System.EventHandler(this.DelayBar_ValueChanged);
             // 
             // tabPage5
             // 
@@ -1592,13 +1592,13 @@ namespace DeviceApplication3
             }
         }
 
-        private void trackBar1_ValueChanged(object sender, EventArgs e)
+        private void DelayBar_ValueChanged(object sender, EventArgs e)
         {
             label5.Text = DelayBar.Value.ToString() + mm.Find("s.");
 
         }
 
-        private void trackBar2_ValueChanged(object sender, EventArgs e)
+        private void RecordBar_ValueChanged(object sender, EventArgs e)
         {
             label6.Text = RecordBar.Value.ToString() + mm.Find("s.");
         }
