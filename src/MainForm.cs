@@ -430,10 +430,10 @@ namespace DeviceApplication3
                     new Player();
                     if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(PhoneName) + ".wav"))
                     {
-                        // Toggle is sent only if GetSpeakerStatus still reports the speaker off
-                        // after Toggle2.
-                        Toggle2();
-                        if (!SpeakerPhone.GetSpeakerStatus()) Toggle();
+                        // The speaker key is sent only if GetSpeakerStatus still reports the
+                        // speaker off after ToggleSpeakerPhone.
+                        ToggleSpeakerPhone();
+                        if (!SpeakerPhone.GetSpeakerStatus()) ToggleSpeakerByKey();
                         // Replays the clip until the call ends. Each pass blocks for the clip's
                         // length, so the end of the call is noticed only after the current pass.
                         while (SystemState.PhoneCallTalking)
@@ -451,8 +451,8 @@ namespace DeviceApplication3
                     {
                         if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(telephone) + ".wav"))
                         {
-                            Toggle2();
-                            if (!SpeakerPhone.GetSpeakerStatus()) Toggle();
+                            ToggleSpeakerPhone();
+                            if (!SpeakerPhone.GetSpeakerStatus()) ToggleSpeakerByKey();
                             while (SystemState.PhoneCallTalking)
                             {
                                 wo = new WaveOut();
@@ -475,8 +475,8 @@ namespace DeviceApplication3
 
                                         if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\backgrounds\\" + md5(d.Text) + ".wav"))
                                         {
-                                            Toggle2();
-                                            if (!SpeakerPhone.GetSpeakerStatus()) Toggle();
+                                            ToggleSpeakerPhone();
+                                            if (!SpeakerPhone.GetSpeakerStatus()) ToggleSpeakerByKey();
                                             while (SystemState.PhoneCallTalking)
                                             {
                                                 wo = new WaveOut();
@@ -508,8 +508,8 @@ namespace DeviceApplication3
                 {
                     if (speakout.Checked)
                     {
-                        Toggle2();
-                        if (!SpeakerPhone.GetSpeakerStatus()) Toggle();
+                        ToggleSpeakerPhone();
+                        if (!SpeakerPhone.GetSpeakerStatus()) ToggleSpeakerByKey();
                     }
                     wo = new WaveOut();
                     if (MegaBuffer.Checked) wo.Play(PathForOutgoingmessage, 4194304, 65535, 65535, (uint)spv.Value);
@@ -519,8 +519,8 @@ namespace DeviceApplication3
                     wo = null;
                     if (speakout.Checked)
                     {
-                        Toggle2();
-                        if (SpeakerPhone.GetSpeakerStatus()) Toggle();
+                        ToggleSpeakerPhone();
+                        if (SpeakerPhone.GetSpeakerStatus()) ToggleSpeakerByKey();
                     }
                     keybd_event(0x73, 0, KEYEVENTF_KEYDOWN, 0);
                     keybd_event(0x73, 0, KEYEVENTF_KEYUP, 0);
@@ -535,8 +535,8 @@ namespace DeviceApplication3
             {
                 if (speakout.Checked)
                 {
-                    Toggle2();
-                    if (!SpeakerPhone.GetSpeakerStatus()) Toggle();
+                    ToggleSpeakerPhone();
+                    if (!SpeakerPhone.GetSpeakerStatus()) ToggleSpeakerByKey();
                 }
                 System.Threading.Thread.Sleep(100);
                 if (File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(PhoneName) + ".wav") || File.Exists(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\templates\\" + md5(telephone) + ".wav"))
@@ -606,8 +606,8 @@ namespace DeviceApplication3
                 // SpeakerOut was used for the greeting.
                 if (!Speak.Checked && speakout.Checked)
                 {
-                    Toggle2();
-                    if (SpeakerPhone.GetSpeakerStatus()) Toggle();
+                    ToggleSpeakerPhone();
+                    if (SpeakerPhone.GetSpeakerStatus()) ToggleSpeakerByKey();
                 }
                 if (Mic.Checked) RilWrapper.RIL.SetMute();
                 if (PerfectWave.Checked)
@@ -687,8 +687,8 @@ namespace DeviceApplication3
                 }
                 if (Speak.Checked && !speakout.Checked)
                 {
-                    Toggle2();
-                    if (!SpeakerPhone.GetSpeakerStatus()) Toggle();
+                    ToggleSpeakerPhone();
+                    if (!SpeakerPhone.GetSpeakerStatus()) ToggleSpeakerByKey();
                 }
                 // The counters restart for this call. timer_Tick runs once a second and acts once
                 // RecordBar seconds have passed.
@@ -701,8 +701,8 @@ namespace DeviceApplication3
             {
                 if (Speak.Checked)
                 {
-                    Toggle2();
-                    if (SpeakerPhone.GetSpeakerStatus()) Toggle();
+                    ToggleSpeakerPhone();
+                    if (SpeakerPhone.GetSpeakerStatus()) ToggleSpeakerByKey();
                 }
                 try
                 {
@@ -1892,12 +1892,12 @@ namespace DeviceApplication3
             
         }
         iSecretary.NotifyIcon Ni = new iSecretary.NotifyIcon();
-        public static void Toggle()
+        public static void ToggleSpeakerByKey()
         {
             keybd_event(0x7f, 0, KEYEVENTF_KEYDOWN, 0);
             keybd_event(0x7f, 0, KEYEVENTF_KEYUP, 0);
         }
-        public static void Toggle2()
+        public static void ToggleSpeakerPhone()
         {
             SpeakerPhone.Speaker();
             
