@@ -57,7 +57,7 @@ namespace DeviceApplication3
         string PhoneName;
         string PhoneNum;
         string telephone;
-        string PN;
+        string CallerName;
         ContextMenu RecordContext;
         MenuItem menuItem4;
         MenuItem menuItem5;
@@ -256,8 +256,8 @@ namespace DeviceApplication3
 
             if (GView.Nodes[0].Nodes[0].ImageIndex == 5)
             {
-                // The contact handler puts these placeholders into PhoneNum and PN when caller ID
-                // is missing.
+                // The contact handler puts these placeholders into PhoneNum and CallerName when
+                // caller ID is missing.
                 if (s == mm.Find("No number") || s == mm.Find("No name")) return true;
             }
             bool no_rules = false;
@@ -265,10 +265,10 @@ namespace DeviceApplication3
             {
                 foreach (TreeNode tnn in tn.Nodes)
                 {
-                    // Only a member matching the caller's name (PN) counts as an existing rule. A
-                    // member that matches just the number still leaves the "w/o rules" default in
-                    // play.
-                    if (tnn.Text == PN)
+                    // Only a member matching the caller's name (CallerName) counts as an existing
+                    // rule. A member that matches just the number still leaves the "w/o rules"
+                    // default in play.
+                    if (tnn.Text == CallerName)
                     {
                         no_rules = true;
                     }
@@ -300,7 +300,7 @@ namespace DeviceApplication3
             {
                 foreach (TreeNode tnn in tn.Nodes)
                 {
-                    if (tnn.Text == PN)
+                    if (tnn.Text == CallerName)
                     {
                         no_rules = true;
                     }
@@ -334,29 +334,30 @@ namespace DeviceApplication3
         }
         SystemState _phoneCallTalkState = new SystemState((SystemProperty)80);
         /// <summary>
-        /// Runs on every change of the caller contact state. PhoneNum and PN get placeholder texts
-        /// when the caller has no number or name, so the rule checks can match those placeholders.
+        /// Runs on every change of the caller contact state. PhoneNum and CallerName get placeholder
+        /// texts when the caller has no number or name, so the rule checks can match those
+        /// placeholders.
         /// </summary>
         private void _phoneCallContactState_Changed(object sender, ChangeEventArgs args)
         {
             PhoneNum = (string)SystemState.GetValue((SystemProperty)103);
             if (PhoneNum == null) PhoneNum = mm.Find("No number");
 
-            PN = (string)SystemState.GetValue((SystemProperty)101);
-            if (PN == null) PN = mm.Find("No name");
+            CallerName = (string)SystemState.GetValue((SystemProperty)101);
+            if (CallerName == null) CallerName = mm.Find("No name");
 
             OutGoingMessage = false;
             if (SystemState.PhoneIncomingCall)
             {
                 keybd_event_flag = false;
                 // A call taken by hand looks up its background by this caller, not by an earlier one.
-                PhoneName = PN;
+                PhoneName = CallerName;
                 telephone = PhoneNum;
             }
             // Auto-answer is on while menuItem1 reads "Off", because its text names the action a
             // click would take. Callers who are blacked or ignored, by number or by name, are left
             // alone, and so is a call already in progress.
-            if (menuItem1.Text == mm.Find("Off") && SystemState.PhoneIncomingCall && !is_blacked(PhoneNum) && !is_ignored(PhoneNum) && !is_blacked(PN) && !is_ignored(PN) && !SystemState.PhoneCallTalking)
+            if (menuItem1.Text == mm.Find("Off") && SystemState.PhoneIncomingCall && !is_blacked(PhoneNum) && !is_ignored(PhoneNum) && !is_blacked(CallerName) && !is_ignored(CallerName) && !SystemState.PhoneCallTalking)
             {
                 if (SystemState.PhoneIncomingCall)
                 {
@@ -397,7 +398,7 @@ namespace DeviceApplication3
             }
             // Checked whether auto-answer is on or off, so blacked callers are rejected while
             // ringing in both states.
-            if ((is_blacked(PhoneNum) || is_blacked(PN)) && SystemState.PhoneIncomingCall)
+            if ((is_blacked(PhoneNum) || is_blacked(CallerName)) && SystemState.PhoneIncomingCall)
             {
                 keybd_event(0x73, 0, KEYEVENTF_KEYDOWN, 0);
                 keybd_event(0x73, 0, KEYEVENTF_KEYUP, 0);

@@ -268,12 +268,12 @@ namespace Tests
             System.IO.File.WriteAllText(App.File("rules.dat"), "Family|4=Ann|0^Work|0=Bob|5=Carl|4=Dan|0^");
             MainForm f = Start();
             Func<string, string> state = s => (bool)Call(f, "is_blacked", s) ? "hang up" : (bool)Call(f, "is_ignored", s) ? "ignore" : "take up";
-            f.GetType().GetField("PN", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(f, "Eve");
+            f.GetType().GetField("CallerName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(f, "Eve");
             Assert.Equal("hang up|ignore|hang up|take up|take up", string.Join("|", new[] { "Ann", "Bob", "Carl", "Dan", "Eve" }.Select(state)));
             Rules(f).Nodes[0].Nodes[1].ImageIndex = 5;
             Rules(f).Nodes[0].Nodes[0].ImageIndex = 4;
             Assert.Equal("ignore|hang up|hang up", string.Join("|", new[] { "Eve", "No number", "No name" }.Select(state)));
-            f.GetType().GetField("PN", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(f, "Dan");
+            f.GetType().GetField("CallerName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(f, "Dan");
             Assert.Equal("take up", state("5550100"));
             f.Dispose();
         }
