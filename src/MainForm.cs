@@ -191,13 +191,13 @@ namespace DeviceApplication3
         /// the MD5 of its bytes in Encoding.Default. The same text always gives the same name, so
         /// renaming a node loses the link to its .wav files.
         /// </summary>
-        private string md5(string password)
+        private string md5(string text)
         {
-            if (password == null) return "";
+            if (text == null) return "";
             string HashCode = string.Empty;
             MD5CryptoServiceProvider md5Hasher = new MD5CryptoServiceProvider();
             Encoding encoder = Encoding.Default;
-            byte[] HashedDataBytes = md5Hasher.ComputeHash(encoder.GetBytes(password));
+            byte[] HashedDataBytes = md5Hasher.ComputeHash(encoder.GetBytes(text));
             for (int i = 0; i < HashedDataBytes.Length; i++) HashCode += HashedDataBytes[i].ToString("X2");
             return HashCode;
         }
@@ -2432,16 +2432,16 @@ namespace DeviceApplication3
             {
                 if (treeView.SelectedNode.Parent != null)
                 {
-                    Phone observer = new Phone();
+                    Phone phone = new Phone();
                     // The number is the third space-separated word of the "Phone #: " line, e.g.
                     // "Phone #: 5550100" gives "5550100". A translation with a different word
                     // count shifts it.
-                    observer.Talk(treeView.SelectedNode.Parent.Nodes[0].Text.Split(' ')[2]);
+                    phone.Talk(treeView.SelectedNode.Parent.Nodes[0].Text.Split(' ')[2]);
                 }
                 else
                 {
-                    Phone observer = new Phone();
-                    observer.Talk(treeView.SelectedNode.Nodes[0].Text.Split(' ')[2]);
+                    Phone phone = new Phone();
+                    phone.Talk(treeView.SelectedNode.Nodes[0].Text.Split(' ')[2]);
                 }
             }
         }
@@ -2511,10 +2511,9 @@ namespace DeviceApplication3
         {
             try
             {
-                System.Net.WebRequest curl = System.Net.WebRequest.Create("http://www.answerphone-app.example/last.php");
-                System.Net.WebResponse wrep = curl.GetResponse();
-                System.IO.Stream sp = wrep.GetResponseStream();
-                System.IO.StreamReader reader = new System.IO.StreamReader(sp);
+                System.Net.WebRequest request = System.Net.WebRequest.Create("http://www.answerphone-app.example/last.php");
+                System.Net.WebResponse response = request.GetResponse();
+                System.IO.StreamReader reader = new System.IO.StreamReader(response.GetResponseStream());
                 string output = reader.ReadLine();
                 string actual = output;
                 // All response lines are joined with no separator.
@@ -2525,7 +2524,7 @@ namespace DeviceApplication3
                 }
                 MessageBox.Show(mm.Find("Current: ") + label1.Text + "\r\n" + actual);
                 reader.Close();
-                wrep.Close();
+                response.Close();
             }
             catch
             {
