@@ -1865,7 +1865,7 @@ namespace DeviceApplication3
                         {
                             Event Ev = new Event();
                             DateTime s = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-                            Ev.Date = s.AddSeconds((double)Convert.ToInt32(open.ReadLine()));
+                            Ev.Date = s.AddSeconds(Convert.ToInt32(open.ReadLine()));
                             Ev.name = open.ReadLine();
                             Ev.phone = open.ReadLine();
                             Ev.smstext = open.ReadLine();
@@ -2107,12 +2107,12 @@ namespace DeviceApplication3
                                 // size + 1. Example: 200 plain characters give 200 / 160 = 1, so 2
                                 // parts of 160 and 40. Exactly 160 characters also give 2 parts,
                                 // and the second one is empty.
-                                number = RoundUp((double)(Evv.smstext.Length / 80)) + 1;
+                                number = RoundUp(Evv.smstext.Length / 80) + 1;
                                 MaxSymb = 80;
                             }
                             else
                             {
-                                number = RoundUp((double)(Evv.smstext.Length / 160)) + 1;
+                                number = RoundUp(Evv.smstext.Length / 160) + 1;
                                 MaxSymb = 160;
                             }
 
