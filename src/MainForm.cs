@@ -1562,8 +1562,8 @@ namespace DeviceApplication3
             {
                 this.Icon = oldIcon;
                 IntPtr hLibrary = GetModuleHandle(null);
-                IntPtr m_hIcon = LoadIcon(hLibrary, "#32512");
-                Ni.Modify(m_hIcon);
+                IntPtr hIcon = LoadIcon(hLibrary, "#32512");
+                Ni.Modify(hIcon);
                 menuItem1.Text = mm.Find("Off");
             }
         }
@@ -1886,8 +1886,8 @@ namespace DeviceApplication3
                 mySession = null;
                 #region system tray
                 IntPtr hLibrary = GetModuleHandle(null);
-                IntPtr m_hIcon = LoadIcon(hLibrary, "#32512");
-                Ni.Add(m_hIcon);
+                IntPtr hIcon = LoadIcon(hLibrary, "#32512");
+                Ni.Add(hIcon);
                 #endregion
             }
             
